@@ -1,0 +1,158 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace FendaRex
+{
+    public static class cEncryption
+    {
+        #region 
+
+        [DllImport("ATWS", CallingConvention = CallingConvention.Cdecl)]
+        private static extern Int32 FreeMemoryBYTEP(Int32 Buffer);
+        [DllImport("ATWS", CallingConvention = CallingConvention.Cdecl)]
+        private static extern Int32 FreeMemoryWCHARP(Int32 Buffer);
+        [DllImport("ATWS", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        private static extern bool LORREVEXCryptSymetric(IntPtr Data, Int32 DataLen, string Password, string Salt, out Int32 Result, out Int32 ResultLen);
+        [DllImport("ATWS", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        private static extern bool LORREVEXDecryptSymetric(string Data, string Password, string Salt, out Int32 Result, out Int32 ResultLen);
+        [DllImport("ATWS", CallingConvention = CallingConvention.Cdecl)]
+        private static extern bool LORREVEXGenerateKeyAsymetric(Int32 Bits, out Int32 PublicKey, out Int32 PublicKeyLen, out Int32 PrivateKey, out Int32 PrivateKeyLen);
+        [DllImport("ATWS", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        private static extern bool LORREVEXCryptAsymetric(IntPtr Data, Int32 DataLen, string PublicKey, out Int32 Result, out Int32 ResultLen);
+        [DllImport("ATWS", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        private static extern bool LORREVEXDecryptAsymetric(string Data, string PrivateKey, out Int32 Result, out Int32 ResultLen);
+
+        #region 
+
+        public static bool Decrypt_LORREVEX(string sText, string sPassword, string sSalt, out string sDecrytedText, out string sErrorMessage)
+        {
+            sDecrytedText = "";
+            sErrorMessage = "";
+            try
+            {
+                Int32 iResultPointer;
+                Int32 iResultLen;
+                bool bResult;
+
+                bResult = LORREVEXDecryptSymetric(sText, sPassword, sSalt, out iResultPointer, out iResultLen);
+                sDecrytedText = cConversions.sysPointerToString(new IntPtr(iResultPointer), iResultLen);
+                FreeMemoryBYTEP(iResultPointer);
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                sErrorMessage = ex.Message;
+                return false;
+            }
+        }
+
+        public static bool Decrypt_UserKey(string sText, string sPrivateKey, out string sDecrytedText, out string sErrorMessage)
+        {
+            sDecrytedText = "";
+            sErrorMessage = "";
+            try
+            {
+                Int32 iResultPointer;
+                Int32 iResultLen;
+                bool bResult;
+
+                bResult = LORREVEXDecryptAsymetric(sText, sPrivateKey, out iResultPointer, out iResultLen);
+                sDecrytedText = cConversions.sysPointerToString(new IntPtr(iResultPointer), iResultLen);
+                FreeMemoryBYTEP(iResultPointer);
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                sErrorMessage = ex.Message;
+                return false;
+            }
+        }
+
+        #endregion
+
+        #region 
+
+        public static bool Encrypt_LORREVEX(string sText, string sPassword, string sSalt, out string sEncrytedText, out string sErrorMessage)
+        {
+            sEncrytedText = "";
+            sErrorMessage = "";
+            try
+            {
+                Int32 iResultPointer;
+                Int32 iResultLen;
+                IntPtr iPointerOnText;
+
+                iPointerOnText = cConversions.sysStringToPointer(sText);
+                LORREVEXCryptSymetric(iPointerOnText, sText.Length, sPassword, sSalt, out iResultPointer, out iResultLen);
+                cConversions.HeapFree(cConversions.GetProcessHeap(), 0, iPointerOnText);
+                sEncrytedText = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iResultPointer), iResultLen);
+                FreeMemoryWCHARP(iResultPointer);
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                sErrorMessage = ex.Message;
+                return false;
+            }
+        }
+
+        public static bool Encrypt_UserKey(string sText, string sPublicKey, out string sEncrytedText, out string sErrorMessage)
+        {
+            sEncrytedText = "";
+            sErrorMessage = "";
+            try
+            {
+                Int32 iResultPointer;
+                Int32 iResultLen;
+                IntPtr iPointerOnText;
+
+                iPointerOnText = cConversions.sysStringToPointer(sText);
+                LORREVEXCryptAsymetric(iPointerOnText, sText.Length, sPublicKey, out iResultPointer, out iResultLen);
+                cConversions.HeapFree(cConversions.GetProcessHeap(), 0, iPointerOnText);
+                sEncrytedText = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iResultPointer), iResultLen);
+                FreeMemoryWCHARP(iResultPointer);
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                sErrorMessage = ex.Message;
+                return false;
+            }
+        }
+
+        public static bool Encrypt_GenerateUserKeyPair(out string sPrivateKey, out string sPublicKey, out string sErrorMessage)
+        {
+            sPrivateKey = "";
+            sPublicKey = "";
+            sErrorMessage = "";
+            try
+            {
+                Int32 iPubKeyIndex;
+                Int32 iPubKeyLen;
+                Int32 iPrivKeyIndex;
+                Int32 iPrivKeyLen;
+
+                LORREVEXGenerateKeyAsymetric(2048, out iPubKeyIndex, out iPubKeyLen, out iPrivKeyIndex, out iPrivKeyLen);
+                sPrivateKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPrivKeyIndex), iPrivKeyLen);
+                sPublicKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPubKeyIndex), iPubKeyLen);
+                FreeMemoryWCHARP(iPrivKeyIndex);
+                FreeMemoryWCHARP(iPubKeyIndex);
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                sErrorMessage = ex.Message;
+                return false;
+            }
+        }
+        #endregion
+
+        #endregion
+
+    }
+}
