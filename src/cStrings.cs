@@ -164,7 +164,7 @@ namespace FendaRex
 
                 for (j = 0; j < iRank - 1; j++)
                 {
-                    iIndexSep1 = sSourceStr.IndexOf(sSeparator, iIndexSep1) + 1;
+                    iIndexSep1 = sSourceStr.IndexOf(sSeparator, iIndexSep1) + sSeparator.Length;
                 }
 
 
@@ -189,7 +189,7 @@ namespace FendaRex
 
             for (int i = 0; i < iNth; i++)
             {
-                if (iPos != 0)
+                if (i != 0)
                     iPos += 1;
                 iPos = sSourceStr.IndexOf(sSeparator, iPos);
                 if (iPos == -1)

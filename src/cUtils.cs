@@ -414,13 +414,14 @@ namespace FendaRex
         #endregion
 
         #region notification firebase
+        public static string sFireBaseServerURL = "https://fcm.googleapis.com/fcm/send";
+
+        public static string sFireBaseServerKey = @"YOUR_FIREBASE_SERVER_KEY";
+
         public static string sysSendPushNotificationFirebase(string sTitle, string sText, string sTo, string sDataInfo = "")
         {
             string sResponse="-1";
 
-            string sFireBaseServerURL = "https://fcm.googleapis.com/fcm/send";
-
-            string sFireBaseServerKey = @"YOUR_FIREBASE_SERVER_KEY";
             var request = (HttpWebRequest)WebRequest.Create(sFireBaseServerURL);
 
             request.ContentType = "application/json";
@@ -479,6 +480,7 @@ namespace FendaRex
             using (FileStream fsDest = new FileStream(sDestinationFileName, FileMode.Create, FileAccess.Write))
             {
                 byte[] bytes = new byte[msSourceStream.Length];
+                msSourceStream.Position = 0;
                 msSourceStream.Read(bytes, 0, (int)msSourceStream.Length);
                 fsDest.Write(bytes, 0, bytes.Length);
                 msSourceStream.Close();
