@@ -97,13 +97,21 @@ static size_t wide_len(const uint16_t *w)
     return n;
 }
 
+/* ASCII text (base64, PEM) given as UTF-16, NUL-ended; freed by the caller */
+static char *narrow(const uint16_t *w)
+{
+    size_t i, len = wide_len(w);
+    char *text = malloc(len + 1);
+    for (i = 0; i <= len; i++)
+        text[i] = w[i] < 128 ? w[i] : '?';
+    return text;
+}
+
 /* Bytes of base64 text given as UTF-16; NULL when it is no base64 */
 static unsigned char *unbase64(const uint16_t *w, int *n)
 {
     size_t i, len = wide_len(w);
-    unsigned char *text = malloc(len + 1), *data = malloc(len / 4 * 3 + 1);
-    for (i = 0; i < len; i++)
-        text[i] = w[i] < 128 ? w[i] : '?';
+    unsigned char *text = (unsigned char *)narrow(w), *data = malloc(len / 4 * 3 + 1);
     *n = len % 4 ? -1 : EVP_DecodeBlock(data, text, len);
     for (i = len; *n > 0 && i > 0 && text[i - 1] == '='; i--)
         (*n)--;
@@ -177,15 +185,12 @@ int LORREVEXGenerateKeyAsymetric(int32_t bits, int32_t *public_key, int32_t *pub
 /* RSA-OAEP over n bytes with a PEM key given as UTF-16: encrypts with a public key, else decrypts with a private one */
 static unsigned char *rsa(const uint16_t *pem, int encrypt, const unsigned char *in, size_t n, size_t *out_n)
 {
-    size_t i, len = wide_len(pem);
-    char *text = malloc(len + 1);
+    char *text = narrow(pem);
     BIO *bio;
     EVP_PKEY *key;
     EVP_PKEY_CTX *ctx;
     unsigned char *out = NULL;
     int ok;
-    for (i = 0; i <= len; i++)
-        text[i] = pem[i];
     bio = BIO_new_mem_buf(text, -1);
     key = encrypt ? PEM_read_bio_PUBKEY(bio, NULL, NULL, NULL) : PEM_read_bio_PrivateKey(bio, NULL, NULL, NULL);
     ctx = key ? EVP_PKEY_CTX_new(key, NULL) : NULL;
