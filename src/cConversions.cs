@@ -13,10 +13,15 @@ namespace FendaRex
         [DllImport("kernel32")]
         public static extern bool HeapFree(IntPtr hHeap, uint dwFlags, IntPtr lpMem);
 
+        // ANSI text: one byte a char, as the callers count it
+        private static Encoding eAnsi = Encoding.GetEncoding(1252);
+
         public static string sysPointerToString(IntPtr iPointer, Int32 iLength)
         {
             // Returns iLength ANSI bytes from iPointer
-            return Marshal.PtrToStringAnsi(iPointer, iLength);
+            byte[] bText = new byte[iLength];
+            Marshal.Copy(iPointer, bText, 0, iLength);
+            return eAnsi.GetString(bText);
         }
 
         public static string sysPointerToStringFromWCHAR(IntPtr iPointer, Int32 iLength)
@@ -28,7 +33,7 @@ namespace FendaRex
         public static IntPtr sysStringToPointer(string sText)
         {
             // Returns a NUL-ended ANSI copy of sText on the process heap, freed with HeapFree
-            byte[] bText = Encoding.Default.GetBytes(sText + "\0");
+            byte[] bText = eAnsi.GetBytes(sText + "\0");
             IntPtr iPointer = HeapAlloc(GetProcessHeap(), 0, new UIntPtr((uint)bText.Length));
             Marshal.Copy(bText, 0, iPointer, bText.Length);
             return iPointer;

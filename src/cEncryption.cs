@@ -35,6 +35,8 @@ namespace FendaRex
                 bool bResult;
 
                 bResult = LORREVEXDecryptSymetric(sText, sPassword, sSalt, out iResultPointer, out iResultLen);
+                if (!bResult)
+                    throw new Exception("Decryption failed");
                 sDecrytedText = cConversions.sysPointerToString(new IntPtr(iResultPointer), iResultLen);
                 FreeMemoryBYTEP(iResultPointer);
 
@@ -58,6 +60,8 @@ namespace FendaRex
                 bool bResult;
 
                 bResult = LORREVEXDecryptAsymetric(sText, sPrivateKey, out iResultPointer, out iResultLen);
+                if (!bResult)
+                    throw new Exception("Decryption failed");
                 sDecrytedText = cConversions.sysPointerToString(new IntPtr(iResultPointer), iResultLen);
                 FreeMemoryBYTEP(iResultPointer);
 
@@ -83,10 +87,13 @@ namespace FendaRex
                 Int32 iResultPointer;
                 Int32 iResultLen;
                 IntPtr iPointerOnText;
+                bool bResult;
 
                 iPointerOnText = cConversions.sysStringToPointer(sText);
-                LORREVEXCryptSymetric(iPointerOnText, sText.Length, sPassword, sSalt, out iResultPointer, out iResultLen);
+                bResult = LORREVEXCryptSymetric(iPointerOnText, sText.Length, sPassword, sSalt, out iResultPointer, out iResultLen);
                 cConversions.HeapFree(cConversions.GetProcessHeap(), 0, iPointerOnText);
+                if (!bResult)
+                    throw new Exception("Encryption failed");
                 sEncrytedText = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iResultPointer), iResultLen);
                 FreeMemoryWCHARP(iResultPointer);
 
@@ -108,10 +115,13 @@ namespace FendaRex
                 Int32 iResultPointer;
                 Int32 iResultLen;
                 IntPtr iPointerOnText;
+                bool bResult;
 
                 iPointerOnText = cConversions.sysStringToPointer(sText);
-                LORREVEXCryptAsymetric(iPointerOnText, sText.Length, sPublicKey, out iResultPointer, out iResultLen);
+                bResult = LORREVEXCryptAsymetric(iPointerOnText, sText.Length, sPublicKey, out iResultPointer, out iResultLen);
                 cConversions.HeapFree(cConversions.GetProcessHeap(), 0, iPointerOnText);
+                if (!bResult)
+                    throw new Exception("Encryption failed");
                 sEncrytedText = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iResultPointer), iResultLen);
                 FreeMemoryWCHARP(iResultPointer);
 
@@ -136,7 +146,8 @@ namespace FendaRex
                 Int32 iPrivKeyIndex;
                 Int32 iPrivKeyLen;
 
-                LORREVEXGenerateKeyAsymetric(2048, out iPubKeyIndex, out iPubKeyLen, out iPrivKeyIndex, out iPrivKeyLen);
+                if (!LORREVEXGenerateKeyAsymetric(2048, out iPubKeyIndex, out iPubKeyLen, out iPrivKeyIndex, out iPrivKeyLen))
+                    throw new Exception("Key pair generation failed");
                 sPrivateKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPrivKeyIndex), iPrivKeyLen);
                 sPublicKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPubKeyIndex), iPubKeyLen);
                 FreeMemoryWCHARP(iPrivKeyIndex);

@@ -127,6 +127,7 @@ namespace FendaRex
                 }
 
                 sTemp = sTemp.Substring(sTemp.IndexOf(sSeparator) + sSeparator.Length);
+                lpRTN = "";
 
                 lp++;
             }
@@ -230,9 +231,8 @@ namespace FendaRex
                 else
                     sLastName = "";
 
-                sFullName = sFullName.Replace(sFirstName, "");
-                sFullName = sFullName.Replace(sLastName, "");
-                sMiddleName = sFullName;
+                sFullName = sFullName.Substring(sFirstName.Length, sFullName.LastIndexOf(" ") - sFirstName.Length);
+                sMiddleName = sFullName.Trim();
             }
         }
     }

@@ -7,6 +7,7 @@ using System.Net;
 using FendaRex;
 using System.Drawing;
 using System.Net.Mail;
+using System.Web;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office;
@@ -31,11 +32,11 @@ namespace FendaRex
                 {
                     iPos = sCodedJoin.IndexOf("@LEFT@", 1);
                 }
-                else if (sCodedJoin.IndexOf("@JOIN@", 1) >= 0)
+                if (sCodedJoin.IndexOf("@JOIN@", 1) >= 0 && (iPos == 0 || sCodedJoin.IndexOf("@JOIN@", 1) < iPos))
                 {
                     iPos = sCodedJoin.IndexOf("@JOIN@", 1);
                 }
-                else if (sCodedJoin.IndexOf("@RIGHT@", 1) >= 0)
+                if (sCodedJoin.IndexOf("@RIGHT@", 1) >= 0 && (iPos == 0 || sCodedJoin.IndexOf("@RIGHT@", 1) < iPos))
                 {
                     iPos = sCodedJoin.IndexOf("@RIGHT@", 1);
                 }
@@ -316,18 +317,24 @@ namespace FendaRex
                         mail.Attachments.Add(oneAttachment);
 
                         if (bInlineImages)
+                        {
+                            oneAttachment.ContentId = Guid.NewGuid().ToString();
                             sBody = sBody.Replace("[" + i.ToString() + "]", oneAttachment.ContentId);
+                        }
                     }
                 }
 
                 if (sBody.Contains("<html>") & bInlineImages)
                 {
                     htmlView = AlternateView.CreateAlternateViewFromString(sBody, null, "text/html");
-                    foreach (var item in sAttachments)
+                    if (sAttachments != null)
                     {
-                        LinkedResource logo = new LinkedResource(item);
-                        logo.ContentId = Guid.NewGuid().ToString();
-                        htmlView.LinkedResources.Add(logo);
+                        for (int i = 0; i < sAttachments.Length; i++)
+                        {
+                            LinkedResource logo = new LinkedResource(sAttachments[i]);
+                            logo.ContentId = mail.Attachments[i].ContentId;
+                            htmlView.LinkedResources.Add(logo);
+                        }
                     }
                     mail.AlternateViews.Add(htmlView);
                 }
@@ -378,8 +385,10 @@ namespace FendaRex
                 {
                     foreach (string sAtt in sAttachments)
                     {
-                        oneAttachment = new System.Net.Mail.Attachment(sAtt);
-                        eMail.Attachments.Add(sAtt, iPos);
+                        using (oneAttachment = new System.Net.Mail.Attachment(sAtt))
+                        {
+                            eMail.Attachments.Add(sAtt, iPos);
+                        }
                     }
                 }
 
@@ -442,7 +451,7 @@ namespace FendaRex
                                                 {1}
                                     }}
                                 }}";
-                    json = String.Format(json, sTo, sDataInfo);
+                    json = String.Format(json, HttpUtility.JavaScriptStringEncode(sTo), sDataInfo);
                 }
                 else
                 {
@@ -457,7 +466,7 @@ namespace FendaRex
                                                 ""sound"":""default""
                                     }}
                                 }}";
-                    json = String.Format(json, sTo, sTitle, sText, sDataInfo);
+                    json = String.Format(json, HttpUtility.JavaScriptStringEncode(sTo), HttpUtility.JavaScriptStringEncode(sTitle), HttpUtility.JavaScriptStringEncode(sText), sDataInfo);
                 }
                 streamWriter.Write(json);
                 streamWriter.Flush();
@@ -491,8 +500,10 @@ namespace FendaRex
         {
             try
             {
-                Bitmap b = new Bitmap(sFileName);
-                return true;
+                using (Bitmap b = new Bitmap(sFileName))
+                {
+                    return true;
+                }
             }
             catch (System.Exception ex)
             { 

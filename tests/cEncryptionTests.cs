@@ -11,10 +11,10 @@ namespace Tests
         {
             string sEncrypted, sDecrypted, sErrorMessage;
 
-            Assert.True(cEncryption.Encrypt_LORREVEX("secret text", "password", "salt", out sEncrypted, out sErrorMessage));
+            Assert.True(cEncryption.Encrypt_LORREVEX("secret café €", "password", "salt", out sEncrypted, out sErrorMessage));
             Assert.DoesNotContain("secret", sEncrypted);
             Assert.True(cEncryption.Decrypt_LORREVEX(sEncrypted, "password", "salt", out sDecrypted, out sErrorMessage));
-            Assert.Equal("secret text", sDecrypted);
+            Assert.Equal("secret café €", sDecrypted);
             Assert.False(cEncryption.Decrypt_LORREVEX(sEncrypted, "wrong", "salt", out sDecrypted, out sErrorMessage));
             Assert.NotEqual("", sErrorMessage);
         }

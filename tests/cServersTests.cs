@@ -100,9 +100,9 @@ namespace Tests
             {
                 cUtils.sFireBaseServerURL = "http://127.0.0.1:" + oServer.iPort + "/";
                 cUtils.sFireBaseServerKey = "test-key";
-                Assert.Contains("\"success\":1", cUtils.sysSendPushNotificationFirebase("Hello", "A text", "device-1"));
+                Assert.Contains("\"success\":1", cUtils.sysSendPushNotificationFirebase("Say \"Hello\"", "A text", "device-1"));
                 Assert.Contains("\"success\":1", cUtils.sysSendPushNotificationFirebase("", "", "device-2", "\"score\": \"5\""));
-                Assert.True(oServer.sysPrinted("\"title\":\"Hello\""));
+                Assert.True(oServer.sysPrinted("\"title\":\"Say \\\"Hello\\\"\""));
                 Assert.True(oServer.sysPrinted("\"score\":\"5\""));
                 cUtils.sFireBaseServerKey = "wrong-key";
                 Assert.Throws<WebException>(() => cUtils.sysSendPushNotificationFirebase("Hello", "A text", "device-1"));

@@ -46,8 +46,8 @@ namespace Tests
         {
             string sFirstName, sMiddleName, sLastName;
 
-            cStrings.sysDecomposeName("John Paul Smith", out sFirstName, out sMiddleName, out sLastName);
-            Assert.Equal(new[] { "John", " Paul ", "Smith" }, new[] { sFirstName, sMiddleName, sLastName });
+            cStrings.sysDecomposeName("Jo John Smith", out sFirstName, out sMiddleName, out sLastName);
+            Assert.Equal(new[] { "Jo", "John", "Smith" }, new[] { sFirstName, sMiddleName, sLastName });
             cStrings.sysDecomposeName("O'Hara", out sFirstName, out sMiddleName, out sLastName);
             Assert.Equal(new[] { "", "", "OHara" }, new[] { sFirstName, sMiddleName, sLastName });
         }

@@ -13,10 +13,11 @@ namespace Tests
         [Fact]
         public void CodedJoins()
         {
-            string sCodedJoin = "@LEFT@T1@ON@A=B@JOIN@T2@ON@C=D";
+            string sCodedJoin = "@LEFT@T1@ON@A=B@JOIN@T2@ON@C=D@LEFT@T3@ON@E=F";
 
             Assert.Equal("@LEFT@T1@ON@A=B", cUtils.sysGetJoin(ref sCodedJoin));
             Assert.Equal("@JOIN@T2@ON@C=D", cUtils.sysGetJoin(ref sCodedJoin));
+            Assert.Equal("@LEFT@T3@ON@E=F", cUtils.sysGetJoin(ref sCodedJoin));
             Assert.Equal("", sCodedJoin);
             sCodedJoin = "@LEFT@T1";
             Assert.Equal("", cUtils.sysGetJoin(ref sCodedJoin));
