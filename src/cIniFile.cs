@@ -20,7 +20,7 @@ namespace FendaRex
         public static String sysIniReadValue(string sIniFileName, string sSection, string sKey)
         {
             StringBuilder temp = new StringBuilder(20000);
-            int i = GetPrivateProfileString(sSection, sKey, "", temp, 20000, sIniFileName);
+            GetPrivateProfileString(sSection, sKey, "", temp, 20000, sIniFileName);
             return temp.ToString();
         }
     }

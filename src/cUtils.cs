@@ -4,13 +4,11 @@ using System.Collections.Generic;
 using System.Windows;
 using System.IO;
 using System.Net;
-using FendaRex;
 using System.Drawing;
 using System.Net.Mail;
 using System.Web;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Outlook;
-using Microsoft.Office;
 namespace FendaRex
 {
     public static class cUtils
@@ -48,12 +46,12 @@ namespace FendaRex
 
             if (iPos == 0)
             {
-                sJoin = sCodedJoin.Substring(0);
+                sJoin = sCodedJoin;
                 sCodedJoin = "";
             }
             else
             {
-                sJoin = sCodedJoin.Substring(0, iPos); ;
+                sJoin = sCodedJoin.Substring(0, iPos);
                 sCodedJoin = sCodedJoin.Substring(iPos);
             }
 
@@ -233,7 +231,7 @@ namespace FendaRex
 
             while (sTempStr != "")
             {
-                sTempCrypted += (Convert.ToInt32(Convert.ToChar(sTempStr.Substring(0, 1)))).ToString().PadLeft(3, '0');
+                sTempCrypted += Convert.ToInt32(sTempStr[0]).ToString().PadLeft(3, '0');
                 sTempStr = sTempStr.Substring(1);
             }
 
@@ -394,7 +392,7 @@ namespace FendaRex
 
                 eMail.Subject = sSubject;
 
-                Recipients oRecips = (Recipients)eMail.Recipients;
+                Recipients oRecips = eMail.Recipients;
                 foreach (string sRecipient in sRecipients)
                 {
                     if (eMail.BCC == null ||  eMail.BCC == "")
@@ -466,7 +464,7 @@ namespace FendaRex
                                                 ""sound"":""default""
                                     }}
                                 }}";
-                    json = String.Format(json, HttpUtility.JavaScriptStringEncode(sTo), HttpUtility.JavaScriptStringEncode(sTitle), HttpUtility.JavaScriptStringEncode(sText), sDataInfo);
+                    json = String.Format(json, HttpUtility.JavaScriptStringEncode(sTo), HttpUtility.JavaScriptStringEncode(sTitle), HttpUtility.JavaScriptStringEncode(sText));
                 }
                 streamWriter.Write(json);
                 streamWriter.Flush();
@@ -505,9 +503,8 @@ namespace FendaRex
                     return true;
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             { 
-               string s = ex.Message;
                return false;
             }
         }
