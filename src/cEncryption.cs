@@ -141,17 +141,17 @@ namespace FendaRex
             sErrorMessage = "";
             try
             {
-                Int32 iPubKeyIndex;
+                Int32 iPubKeyPointer;
                 Int32 iPubKeyLen;
-                Int32 iPrivKeyIndex;
+                Int32 iPrivKeyPointer;
                 Int32 iPrivKeyLen;
 
-                if (!LORREVEXGenerateKeyAsymetric(2048, out iPubKeyIndex, out iPubKeyLen, out iPrivKeyIndex, out iPrivKeyLen))
+                if (!LORREVEXGenerateKeyAsymetric(2048, out iPubKeyPointer, out iPubKeyLen, out iPrivKeyPointer, out iPrivKeyLen))
                     throw new Exception("Key pair generation failed");
-                sPrivateKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPrivKeyIndex), iPrivKeyLen);
-                sPublicKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPubKeyIndex), iPubKeyLen);
-                FreeMemoryWCHARP(iPrivKeyIndex);
-                FreeMemoryWCHARP(iPubKeyIndex);
+                sPrivateKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPrivKeyPointer), iPrivKeyLen);
+                sPublicKey = cConversions.sysPointerToStringFromWCHAR(new IntPtr(iPubKeyPointer), iPubKeyLen);
+                FreeMemoryWCHARP(iPrivKeyPointer);
+                FreeMemoryWCHARP(iPubKeyPointer);
 
                 return true;
             }

@@ -113,26 +113,26 @@ namespace FendaRex
             if (sSourceStr == null)
                 return "";
 
-            String lpRTN = "";
+            String sResult = "";
             String sTemp = sSourceStr + sSeparator;
-            Int32 lp = 1;
+            Int32 iField = 1;
 
             while (sTemp.Length > 0)
             {
-                lpRTN = sTemp.Substring(0, sTemp.IndexOf(sSeparator));
+                sResult = sTemp.Substring(0, sTemp.IndexOf(sSeparator));
 
-                if (iRank == lp)
+                if (iRank == iField)
                 {
                     break;
                 }
 
                 sTemp = sTemp.Substring(sTemp.IndexOf(sSeparator) + sSeparator.Length);
-                lpRTN = "";
+                sResult = "";
 
-                lp++;
+                iField++;
             }
 
-            return lpRTN;
+            return sResult;
         }
 
         public static String sysSetString(this string sSourceStr, int iRank, string sSeparator, string sValue)
@@ -143,24 +143,23 @@ namespace FendaRex
             if (sSourceStr == null)
                 return "";
 
-            String lpRTN = "";
+            String sResult = "";
             Int32 CountSeparator = sysStringCount(sSourceStr, sSeparator);
 
             if (CountSeparator < iRank - 1)
             {
-                lpRTN = sSourceStr;
+                sResult = sSourceStr;
                 while (CountSeparator < iRank - 1)
                 {
-                    lpRTN = lpRTN + sSeparator;
+                    sResult = sResult + sSeparator;
                     CountSeparator++;
                 }
-                lpRTN = lpRTN + sValue;
+                sResult = sResult + sValue;
             }
             else
             {
                 Int32 iIndexSep1 = 0;
                 Int32 iIndexSep2 = 0;
-                Int32 iIndexSepCount = 0;
                 Int32 j = 0;
 
                 for (j = 0; j < iRank - 1; j++)
@@ -169,17 +168,17 @@ namespace FendaRex
                 }
 
 
-                lpRTN = sSourceStr;
+                sResult = sSourceStr;
                 iIndexSep2 = sSourceStr.IndexOf(sSeparator, iIndexSep1);
                 if (iIndexSep2 == -1)
                     iIndexSep2 = sSourceStr.Length;
                 if (iIndexSep2 - iIndexSep1 > 0)
-                    lpRTN = lpRTN.Remove(iIndexSep1, iIndexSep2 - iIndexSep1);
+                    sResult = sResult.Remove(iIndexSep1, iIndexSep2 - iIndexSep1);
 
-                lpRTN = lpRTN.Insert(iIndexSep1, sValue);
+                sResult = sResult.Insert(iIndexSep1, sValue);
             }
 
-            return lpRTN;
+            return sResult;
 
         }
 

@@ -164,27 +164,27 @@ namespace FendaRex
 
         private static string ScrambleWord(string sWordToScramble)
         {
-            string sTemp1 = "";
-            string sTemp2 = "";
-            string sTemp3 = sWordToScramble;
+            string sFront = "";
+            string sBack = "";
+            string sRest = sWordToScramble;
 
-            while (sTemp3.Length > 1)
+            while (sRest.Length > 1)
             {
-                sTemp3 = SplitFirstLastLetter(sTemp3);
-                if (sTemp3.Length >= 4)
+                sRest = SplitFirstLastLetter(sRest);
+                if (sRest.Length >= 4)
                 {
-                    sTemp1 = sTemp1 + sTemp3.sysLeft(2);
-                    sTemp2 = sTemp3.sysRight(2) + sTemp2;
-                    sTemp3 = sTemp3.Remove(0, 2);
-                    sTemp3 = sTemp3.Remove(sTemp3.Length - 2, 2);
+                    sFront = sFront + sRest.sysLeft(2);
+                    sBack = sRest.sysRight(2) + sBack;
+                    sRest = sRest.Remove(0, 2);
+                    sRest = sRest.Remove(sRest.Length - 2, 2);
                 }
                 else
                 {
-                    sTemp1 = sTemp1 + sTemp3;
-                    sTemp3 = "";
+                    sFront = sFront + sRest;
+                    sRest = "";
                 }
             }
-            return sTemp1 + sTemp3 + sTemp2;
+            return sFront + sRest + sBack;
         }
 
         public static string sysDecrypt(this string sTextToDecrypt)
@@ -329,9 +329,9 @@ namespace FendaRex
                     {
                         for (int i = 0; i < sAttachments.Length; i++)
                         {
-                            LinkedResource logo = new LinkedResource(sAttachments[i]);
-                            logo.ContentId = mail.Attachments[i].ContentId;
-                            htmlView.LinkedResources.Add(logo);
+                            LinkedResource linkedImage = new LinkedResource(sAttachments[i]);
+                            linkedImage.ContentId = mail.Attachments[i].ContentId;
+                            htmlView.LinkedResources.Add(linkedImage);
                         }
                     }
                     mail.AlternateViews.Add(htmlView);
