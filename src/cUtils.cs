@@ -403,8 +403,6 @@ namespace FendaRex
                 }
 
                 eMail.Send();
-                if (oneAttachment != null)
-                    oneAttachment.Dispose();
 
                 oRecips = null;
                 eMail = null;
